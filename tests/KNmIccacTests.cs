@@ -28,6 +28,13 @@ namespace KNmIccacBD.Tests
             Host = ServidorKactus.Hospedar(Puerto);
         }
 
+        // Drops every session, as a lost connection does, and listens again on the same port.
+        public void Reiniciar()
+        {
+            Host.Close();
+            Host = ServidorKactus.Hospedar(Puerto);
+        }
+
         public void Dispose()
         {
             Host.Abort();
@@ -43,10 +50,16 @@ namespace KNmIccacBD.Tests
             this.servidor = servidor;
         }
 
-        KNmIccac Conectar(string usuario = "ana")
+        KNmIccac Cliente()
         {
             var cliente = new KNmIccac();
             cliente.Set_Appserver("localhost", servidor.Puerto.ToString());
+            return cliente;
+        }
+
+        KNmIccac Conectar(string usuario = "ana")
+        {
+            var cliente = Cliente();
             object salida;
             string error;
             Assert.Equal(0, cliente.ProgramLogin(new object[] { usuario }, out salida, out error));
@@ -56,8 +69,7 @@ namespace KNmIccacBD.Tests
         [Fact]
         public void ProgramLoginAceptaUsuarioYRechazaVacio()
         {
-            var cliente = new KNmIccac();
-            cliente.Set_Appserver("localhost", servidor.Puerto.ToString());
+            var cliente = Cliente();
             object salida;
             string error;
             Assert.Equal(1, cliente.ProgramLogin(new object[] { "" }, out salida, out error));
@@ -168,8 +180,7 @@ namespace KNmIccacBD.Tests
         [Fact]
         public void LlamadaSinLoginDaElTextoDelServidor()
         {
-            var cliente = new KNmIccac();
-            cliente.Set_Appserver("localhost", servidor.Puerto.ToString());
+            var cliente = Cliente();
             var ex = Assert.Throws<COMException>(() => cliente.AS_GetProviderNames());
             Assert.Equal("La sesion no ha iniciado con ProgramLogin", ex.Message);
         }
@@ -182,14 +193,11 @@ namespace KNmIccacBD.Tests
             string error;
             int registros;
             cliente.AS_ApplyUpdates("Reconectado", new byte[] { 1, 2 }, 0, out registros, ref dueno);
-            servidor.Host.Close();
-            servidor.Host = ServidorKactus.Hospedar(servidor.Puerto);
+            servidor.Reiniciar();
             Assert.Equal(new byte[] { 1, 2 }, cliente.AS_GetRecords("Reconectado", -1, out registros, 0, "", ref parametros, ref dueno));
-            servidor.Host.Close();
-            servidor.Host = ServidorKactus.Hospedar(servidor.Puerto);
+            servidor.Reiniciar();
             Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT 2" }, out salida, out error));
-            servidor.Host.Close();
-            servidor.Host = ServidorKactus.Hospedar(servidor.Puerto);
+            servidor.Reiniciar();
             var ex = Assert.Throws<COMException>(() => cliente.Generic(new object[] { "a" }, out salida));
             Assert.Contains("El tiempo de inactividad", ex.Message);
         }

@@ -27,8 +27,8 @@ namespace KactusServer
 
         static void Main(string[] args)
         {
-            Hospedar(int.Parse(args[0]));
-            Console.WriteLine("KactusServer escuchando en net.tcp://localhost:" + args[0] + "/");
+            var host = Hospedar(int.Parse(args[0]));
+            Console.WriteLine("KactusServer escuchando en " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
