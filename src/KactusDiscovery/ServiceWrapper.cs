@@ -9,7 +9,7 @@ namespace KactusDiscovery
         // valueA: host name of the application server; valueB: its TCP port.
         public ServiceWrapper(string valueA, string valueB)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
             Channel = factory.CreateChannel();
         }

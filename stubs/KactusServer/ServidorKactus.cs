@@ -20,7 +20,7 @@ namespace KactusServer
         public static ServiceHost Hospedar(int puerto)
         {
             var host = new ServiceHost(typeof(ServidorKactus));
-            host.AddServiceEndpoint(typeof(IKNmIccacWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/");
+            host.AddServiceEndpoint(typeof(IKNmIccacWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/");
             host.Open();
             return host;
         }
