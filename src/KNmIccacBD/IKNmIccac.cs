@@ -9,7 +9,7 @@ namespace KNmIccacBD
     [Guid("273F5009-2E77-4587-B1D6-79E1E74FE99F")]
     public interface IKNmIccac
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -18,8 +18,8 @@ namespace KNmIccacBD
         private Object g_data_in = null;
         private Object g_data_out = null;
         private string g_Txterror = null;
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_servidor = null;
+        private string g_puerto = null;
 
         public KNmIccac()
         {
@@ -28,19 +28,19 @@ namespace KNmIccacBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
-            com = new ServiceWrapper<IKNmIccacWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmIccacWCF>(servidor, puerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -6,11 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: host name of the application server; valueB: its TCP port.
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/"));
             Channel = factory.CreateChannel();
         }
     }
