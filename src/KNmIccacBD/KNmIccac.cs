@@ -409,10 +409,7 @@ namespace KNmIccacBD
             try
             {
                 object[] Datoin = (object[])pDataIN;
-                
-                int RetDevuelto;
-                RetDevuelto = com.GenerarRMT(Datoin);
-                return RetDevuelto;
+                return com.GenerarRMT(Datoin);
             }
             catch (FaultException ex)
             {
@@ -502,7 +499,7 @@ namespace KNmIccacBD
         {
             if (com != null)
             {
-                if (((ICommunicationObject)(IClientChannel)com).State == CommunicationState.Faulted)
+                if (((ICommunicationObject)com).State == CommunicationState.Faulted)
                 {
                     ((ICommunicationObject)com).Abort();
                 }
