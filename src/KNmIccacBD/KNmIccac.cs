@@ -14,7 +14,7 @@ namespace KNmIccacBD
     public class KNmIccac : IKNmIccac, IAppServer, IDisposable
     {
         private IKNmIccacWCF com;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private Object g_data_in = null;
         private Object g_data_out = null;
         private string g_Txterror = null;
@@ -157,7 +157,7 @@ namespace KNmIccacBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -181,7 +181,7 @@ namespace KNmIccacBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -205,7 +205,7 @@ namespace KNmIccacBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -229,7 +229,7 @@ namespace KNmIccacBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -252,7 +252,7 @@ namespace KNmIccacBD
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -320,11 +320,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -344,11 +344,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -367,11 +367,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -393,11 +393,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -417,11 +417,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -441,11 +441,11 @@ namespace KNmIccacBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception ex)
             {
